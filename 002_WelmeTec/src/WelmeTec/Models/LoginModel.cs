@@ -1,0 +1,14 @@
+using Assemble.Desktop.Login.Models;
+using Assemble.Api;
+using Assemble;
+using NLog;
+using WelmeTec.Views;
+using Assemble.Desktop.Common.Models;
+
+namespace WelmeTec.Models
+{
+    /// <summary>
+    /// Type of the login model's status event.
+    /// </summary>
+    public delegate void LoginHandler(ILoginModel ipcm, LoginEventArgs e);
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace WelmeTec.Views
+{
+    public class LoginViewEventArgs : EventArgs
+    {
+        public string UserName { get; }
+        public string URI { get; }
+        public string Password { get; }
+
+        public LoginViewEventArgs(string uRI, string userName)
+        {
+            URI = uRI;
+            UserName = userName;
+        }
+
+    }
+}
