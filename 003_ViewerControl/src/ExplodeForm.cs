@@ -3,7 +3,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-namespace ViewerControl
+namespace Assemble.Desktop.ViewerControl
 {
 	public class ExplodeForm : System.Windows.Forms.Form
 	{

@@ -1,6 +1,6 @@
 using HPS;
 
-namespace ViewerControl
+namespace Assemble.Desktop.ViewerControl
 {
 	/// <summary>
 	/// Holds one part's segment with a copy of its matrix and center, so later changes to the

@@ -1,7 +1,7 @@
 using System;
 using HPS;
 
-namespace ViewerControl
+namespace Assemble.Desktop.ViewerControl
 {
     public class HoopsModelController
     {

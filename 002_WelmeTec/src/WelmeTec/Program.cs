@@ -1,7 +1,5 @@
 using WelmeTec.Controllers;
-using Assemble.Clients.Core;
 using Assemble.Public.Data.Projects;
-using Assemble.Public.Data.Projects.GeometryMetrics;
 using NLog;
 using System;
 using System.Configuration;
@@ -12,7 +10,6 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
 using System.Windows.Forms;
-using Assemble.Clients.OxygenAuthorizer;
 
 
 namespace WelmeTec

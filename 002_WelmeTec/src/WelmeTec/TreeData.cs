@@ -2,8 +2,6 @@ using Assemble.Desktop.Common.Models;
 using Assemble.Public.Data.Projects;
 using System.Collections.Generic;
 using System;
-using Assemble.Public.Utilities.StringUtilities;
-using Assemble.Public.Data.Projects.GeometryMetrics;
 using NLog;
 
 namespace WelmeTec

@@ -1,7 +1,6 @@
 namespace WelmeTec
 {
     using Assemble.Desktop.Common.Models;
-    using Assemble.Public.Exceptions;
     using System.Collections.Generic;
 
     internal class TreeNode : TreeData

@@ -1,7 +1,6 @@
 using System;
 using System.Resources;
 using Assemble.Public.Data.Projects;
-using Assemble.Public.Data.Projects.GeometryMetrics;
 
 namespace WelmeTec
 {

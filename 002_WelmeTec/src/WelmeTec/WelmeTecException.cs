@@ -3,8 +3,11 @@ using System.Runtime.Serialization;
 
 namespace WelmeTec
 {
+  /// <summary>
+  /// Carries a message meant to be shown to the user.
+  /// </summary>
   [Serializable()]
-  class WelmeTecException : Exception
+  public class WelmeTecException : Exception
   {
     public WelmeTecException() : base() { }
     public WelmeTecException(string message) : base(message) { }

@@ -1,6 +1,6 @@
 using HPS;
 
-namespace ViewerControl.CameraOperators
+namespace Assemble.Desktop.ViewerControl.CameraOperators
 {
 	//A SelectionOperator that creates a selection rectangle.
 	internal class constructRectangleOperator : Operator

@@ -2,7 +2,7 @@ using HPS;
 using System;
 using System.Threading;
 
-namespace ViewerControl.CameraOperators
+namespace Assemble.Desktop.ViewerControl.CameraOperators
 {
 	//A CameraOperator that rotates the camera around the center of the scene.
 	internal class orbitOperator : Operator

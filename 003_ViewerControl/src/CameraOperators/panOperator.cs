@@ -1,6 +1,6 @@
 using HPS;
 
-namespace ViewerControl.CameraOperators
+namespace Assemble.Desktop.ViewerControl.CameraOperators
 {
 	//A CameraOperator that pans the camera.
 	internal class panOperator : Operator

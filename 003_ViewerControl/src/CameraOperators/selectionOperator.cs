@@ -1,7 +1,7 @@
 using HPS;
 using System;
 
-namespace ViewerControl.CameraOperators
+namespace Assemble.Desktop.ViewerControl.CameraOperators
 {
     /// <summary>
     /// Selects whatever lies under a left click, but only when the button is released at the same

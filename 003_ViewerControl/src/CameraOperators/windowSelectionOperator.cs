@@ -1,4 +1,4 @@
-namespace ViewerControl.CameraOperators
+namespace Assemble.Desktop.ViewerControl.CameraOperators
 {
     /// <summary>
     /// Selects everything inside the rectangle or lasso drawn by the base operator, for both mouse

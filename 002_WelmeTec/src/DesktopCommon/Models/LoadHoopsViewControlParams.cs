@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Assemble.Api;
 using Assemble.Public.Data.Projects;
 
-namespace DesktopCommon.Models
+namespace Assemble.Desktop.Common.Models
 {
     /// <summary>
     /// Immutable bundle of client, view and model ids passed when loading the view control; the set

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Web.Script.Serialization;
-using DesktopCommon;
-using LoginCommon.Models;
+using Assemble.Desktop.Common;
+using Assemble.Desktop.Login.Models;
 using NLog;
 
-namespace DesktopCommon.Models
+namespace Assemble.Desktop.Common.Models
 {
     /// <summary>
     /// Caches and maintains a history of Assemble Login Params

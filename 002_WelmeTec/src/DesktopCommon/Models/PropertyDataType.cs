@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Assemble.Public.Data.Projects;
 
-namespace DesktopCommon.Models
+namespace Assemble.Desktop.Common.Models
 {
     enum DataType {
         /// <summary>

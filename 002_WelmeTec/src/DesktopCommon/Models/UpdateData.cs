@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Assemble.Public.Data.Projects;
-using LoginCommon.Models;
+using Assemble.Desktop.Login.Models;
 
-namespace DesktopCommon.Models
+namespace Assemble.Desktop.Common.Models
 {
     /// <summary>
     /// Structure containing an AssembleId & Tree Level.

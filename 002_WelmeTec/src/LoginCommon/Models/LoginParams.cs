@@ -2,9 +2,9 @@ using System;
 using System.Net.Mail;
 using System.Text;
 using System.Text.RegularExpressions;
-using DesktopCommon;
+using Assemble.Desktop.Common;
 
-namespace LoginCommon.Models
+namespace Assemble.Desktop.Login.Models
 {
     /// <summary>
     /// Extension methods that wrap Windows DPAPI; the output of Protect can only be read back by
@@ -256,7 +256,7 @@ namespace LoginCommon.Models
     }
 }
 
-namespace LoginCommon
+namespace Assemble.Desktop.Login
 {
     [System.Serializable()]
     internal class AssembleLoginException : Exception
@@ -271,7 +271,7 @@ namespace LoginCommon
     }
 }
 
-namespace DesktopCommon
+namespace Assemble.Desktop.Common
 {
     [System.Serializable()]
     internal class AssembleDesktopException : Exception
