@@ -86,7 +86,9 @@ namespace WelmeTec
                 
                 Application.Run(_TheFormWelmeTec);
             }
-            catch (RemotingException r)
+            // Mono's IPC channel reports a port already in use as an InvalidOperationException
+            // wrapped in a TargetInvocationException, not as a RemotingException.
+            catch (Exception r) when (r is RemotingException || r.InnerException is InvalidOperationException)
             {
                 MessageBox.Show("Only one instance of " + _TheFormWelmeTec.Text + " can be executed at one time.",
                     "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
