@@ -168,9 +168,13 @@ namespace WelmeTec.Tests
 
         public void Dispose()
         {
-            Form.Close();
-            Form.Dispose();
-            Application.DoEvents();
+            // Selection changes still queued run first, while the window can still answer them.
+            CloseMessageBoxes(() =>
+            {
+                Application.DoEvents();
+                Form.Close();
+                Form.Dispose();
+            });
             Directory.Delete(Folder, true);
         }
     }
