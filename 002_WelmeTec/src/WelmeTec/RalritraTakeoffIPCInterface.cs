@@ -260,7 +260,8 @@ namespace WelmeTec
               // whole call through the outer catch.
               Program._TheFormWelmeTec.Invoke(new Action(() =>Program._TheWelmeTecModel.SetProjectId(ps.ProjectID)));
             }
-            catch (InvalidOperationException)
+            // Mono's Control.Invoke wraps the delegate's exception in a TargetInvocationException.
+            catch (Exception x) when (x is InvalidOperationException || x.InnerException is InvalidOperationException)
             {
               throw new WelmeTecException(string.Format("Project:{0} Id:{1} not found in Site:{2}",
                                                         ps?.ProjectName, ps?.ProjectID, ps?.LoginParams.URI));
@@ -275,7 +276,7 @@ namespace WelmeTec
             {
               Program._TheFormWelmeTec.Invoke(new Action(() => Program._TheWelmeTecModel.SetViewId(ps.ViewID, ps.LoginParams)));
             }
-            catch (InvalidOperationException)
+            catch (Exception x) when (x is InvalidOperationException || x.InnerException is InvalidOperationException)
             {
               var mess = string.Format("View:{0} Id:{1} not found in Site:{2}",
                                       ps?.ViewName, ps?.ViewID, ps?.LoginParams.URI);
