@@ -51,7 +51,7 @@ namespace HPS
 
         public SelectionControl GetSelectionControl()
         {
-            return new SelectionControl(this, options);
+            return new SelectionControl(this);
         }
     }
 
@@ -192,7 +192,7 @@ namespace HPS
         public SelectionOptionsKit SetRelatedLimit(int in_limit) { return this; }
     }
 
-    /// <summary>A window's own selection options, used by SelectByPoint.</summary>
+    /// <summary>A window's own selection options: kept, and not used by the stand-in's selections, which take the kit they are given.</summary>
     public class SelectionOptionsControl
     {
         private readonly SelectionOptionsKit options;
@@ -209,19 +209,17 @@ namespace HPS
     public class SelectionControl
     {
         private readonly WindowKey window;
-        private readonly SelectionOptionsKit windowOptions;
 
-        internal SelectionControl(WindowKey in_window, SelectionOptionsKit in_options)
+        internal SelectionControl(WindowKey in_window)
         {
             window = in_window;
-            windowOptions = in_options;
         }
 
         /// <summary>Segments whose projected box holds the window point.</summary>
-        public ulong SelectByPoint(Point in_location, out SelectionResults out_results)
+        public ulong SelectByPoint(Point in_location, SelectionOptionsKit in_options, out SelectionResults out_results)
         {
             return Select(r => r.left <= in_location.x && in_location.x <= r.right && r.bottom <= in_location.y && in_location.y <= r.top,
-                windowOptions, in_location, out out_results);
+                in_options, in_location, out out_results);
         }
 
         /// <summary>Segments whose projected box meets the window rectangle.</summary>

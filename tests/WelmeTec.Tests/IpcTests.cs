@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Web.Script.Serialization;
+using System.Windows.Forms;
 using Assemble.Desktop.Common.Models;
 using Assemble.Desktop.Login.Models;
 using BrightIdeasSoftware;
@@ -41,7 +43,15 @@ namespace WelmeTec.Tests
                 Assert.Equal("[{\"Id\":\"1\",\"Name\":\"Riverside\"},{\"Id\":\"2\",\"Name\":\"Empty\"}]", _Ipc.GetAllProjects());
                 Assert.False(_Ipc.IsProjectExisting("9"));
                 Assert.Null(p.Model.Project);
-                Assert.False(_Ipc.IsProjectExisting("1"));
+                // A remote call comes on a thread of its own; the window is changed on its thread.
+                Control.CheckForIllegalCrossThreadCalls = true;
+                var remote = Task.Run(() => _Ipc.IsProjectExisting("1"));
+                while (!remote.IsCompleted)
+                {
+                    Application.DoEvents();
+                }
+                Control.CheckForIllegalCrossThreadCalls = false;
+                Assert.False(remote.Result);
                 Assert.Equal("Riverside", p.Model.Project.ProjectName);
                 Assert.True(_Ipc.IsProjectExisting("1"));
             }

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using Assemble.Desktop.Common;
 using Assemble.Desktop.Common.Models;
 using Assemble.Desktop.Login.Models;
+using BrightIdeasSoftware;
 using WelmeTec.Controllers;
 using WelmeTec.Models;
 using Xunit;
@@ -33,21 +35,35 @@ namespace WelmeTec.Tests
                     { "Area", "3.14159" }, { "TakeoffQuantity", "0.000123457" }, { "SourceId", "<MV>" },
                     { "SourceDocumentId", "9.0" }, { "Level", "1.23456789" }, { "Unknown-1", "2.718281828" }, { "Comments", null },
                 }, row);
+                // A sign or a decimal comma is not a digit.
+                Assert.Equal("-2.50000", p.Model.CleanseRowData(new Dictionary<string, string>() { { "Area", "-2.5" } })["Area"]);
+                var culture = CultureInfo.CurrentCulture;
+                try
+                {
+                    CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                    Assert.Equal("-1234570", p.Model.CleanseRowData(new Dictionary<string, string>() { { "Area", "-1234567,5" } })["Area"]);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
                 Assert.Throws<WelmeTecException>(() => p.Model.CleanseRowData(new Dictionary<string, string>() { { "Area::::101", "1" } }));
                 Assert.Throws<WelmeTecException>(() => p.Model.CleanseRowData(new Dictionary<string, string>() { { "Area (m2)", "1" } }));
             }
         }
 
         [Fact]
-        public void TakeoffTypeLeavesOutBlankFamilyAndTakesTypeName()
+        public void TakeoffTypeLeavesOutBlankFamilyAndTakesTypeAsThePropertyPane()
         {
             using (var p = new ProgramSetup())
             {
                 string site = Path.Combine(p.Folder, "test-site.test.json");
-                File.WriteAllText(site, File.ReadAllText(site).Replace("\"TypeName\":\"Exterior Brick\"", "\"TypeName\":\"Brick 300\""));
+                File.WriteAllText(site, File.ReadAllText(site).Replace("\"TypeName\":\"Exterior Brick\"", "\"TypeName\":\"Brick 300\"").Replace("\"Type\":\"Single 915\"", "\"Type\":\"\""));
                 p.OpenView();
                 Assert.Equal("Doors:::Single 915", ProgramJobTests.Element(p, " [1003]").Row["TakeoffType"]);
-                Assert.Equal("Walls:::Basic Wall:::Brick 300", ProgramJobTests.Element(p, "[2001]").Row["TakeoffType"]);
+                Assert.Equal("Walls:::Basic Wall:::Exterior Brick", ProgramJobTests.Element(p, "[2001]").Row["TakeoffType"]);
+                ProgramJobTests.ShowProperties(p, "[2001]");
+                Assert.Equal("Walls:::Basic Wall:::Exterior Brick", ProgramJobTests.Properties(p.Field<TreeListView>("treeListViewProperties").Objects).Single(v => v.PropertyId == "TakeoffType").PropertyValue);
             }
         }
 
@@ -92,6 +108,23 @@ namespace WelmeTec.Tests
                 typeof(LoginParamsCache).GetField("_loginParamsList", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
                 Assert.Equal(new[] { "https://A.test three@a.test", "https://b.test two@b.test" }, LoginParamsCache.GetLoginParams().Select(l => l.URI + " " + l.UserName));
             }
+        }
+
+        [Fact]
+        public void EqualUpdatesAndLoginsHashAlike()
+        {
+            var update = new AssembleUpdate();
+            update.Add("Area", "1");
+            update.Add("Level", "Level 1");
+            var other = new AssembleUpdate();
+            other.Add("LEVEL", "Level 1");
+            other.Add("area", "1");
+            var changed = new AssembleUpdate();
+            changed.Add("Area", "2");
+            Assert.Equal(update, other);
+            Assert.Equal(update.GetHashCode(), other.GetHashCode());
+            Assert.NotEqual(update.GetHashCode(), changed.GetHashCode());
+            Assert.Equal(new LoginParams("https://a.test", "One@a.test").GetHashCode(), new LoginParams("https://A.test", "one@a.test").GetHashCode());
         }
 
         [Fact]

@@ -200,6 +200,8 @@ namespace WelmeTec.Tests
                 p = new ProgramSetup();
                 Copy(data, p.Folder);
                 p.OpenView("By Level");
+                // Another type's mapping, saved before the mappings are read again, keeps this one.
+                p.Model.SetTakeoffMapping("Walls:::Basic Wall:::Exterior Brick", new List<PropertyNameValue>() { new PropertyNameValue("Area", "Area", null) });
                 ShowProperties(p, "Basic Wall [1002]");
                 Assert.Equal(new[] { "Area", "Level" }, p.Field<TreeListView>("treeListViewProperties").SelectedObjects.Cast<PropertyNameValue>().Select(v => v.PropertyId).OrderBy(s => s));
             }
@@ -226,17 +228,19 @@ namespace WelmeTec.Tests
                 tree.SelectedObjects = new[] { wall };
                 Assert.False(enabled());
 
-                p.Model.SetTakeoffMapping(Walls200, new List<PropertyNameValue>() { new PropertyNameValue("Area", "Area", null) });
+                // A mapped property that the view no longer knows is left out.
+                p.Model.SetTakeoffMapping(Walls200, new List<PropertyNameValue>() { new PropertyNameValue("Area", "Area", null), new PropertyNameValue("Gone", "Gone", null) });
                 tree.SelectedObjects = new[] { wall, brick };
                 Assert.False(enabled());
                 tree.SelectedObjects = new[] { wall };
                 Assert.True(enabled());
 
-                copy.PerformClick();
+                Assert.Empty(ProgramSetup.CloseMessageBoxes(copy.PerformClick));
                 string json = (string)Clipboard.GetDataObject().GetData("InsightTakeoffData");
                 var objects = new JavaScriptSerializer().Deserialize<List<Dictionary<string, object>>>(json);
                 Assert.Equal("21:1001:1", Assert.Single(objects)["Id"]);
                 Assert.Contains("\"12.5417\"", json);
+                Assert.DoesNotContain("Gone", json);
                 Assert.Equal(json, p.Field<IWelmeTecController>("_Controller").GetDragDropData(new[] { wall }).GetData("InsightTakeoffData"));
             }
         }
@@ -358,10 +362,10 @@ namespace WelmeTec.Tests
         internal static TreeData Element(ProgramSetup p, string name) =>
             Elements(p.Field<TreeListView>("treeListViewData").Objects).Single(e => e.Row["AssembleName"].EndsWith(name));
 
-        private static IEnumerable<PropertyNameValue> Properties(IEnumerable values) =>
+        internal static IEnumerable<PropertyNameValue> Properties(IEnumerable values) =>
             values.Cast<PropertyNameValue>().SelectMany(v => v is PropertyNameGroup g ? Properties(g.Children) : new[] { v });
 
-        private static void ShowProperties(ProgramSetup p, string element)
+        internal static void ShowProperties(ProgramSetup p, string element)
         {
             p.Field<TreeListView>("treeListViewData").Reveal(Element(p, element), true);
             Application.DoEvents();

@@ -20,6 +20,12 @@ namespace WelmeTec.Tests
         {
             var start = new ProcessStartInfo("mono", "\"" + new Uri(typeof(FormWelmeTec).Assembly.CodeBase).LocalPath + "\"") { UseShellExecute = false };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // An old data folder, with a folder inside, is moved to the data location.
+            string local = Path.Combine(Path.GetTempPath(), "welmetec-start-" + Guid.NewGuid().ToString("N"));
+            string moved = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Assemble", "WelmeTec", "models");
+            Directory.CreateDirectory(Path.Combine(local, "WelmeTec", "models"));
+            File.WriteAllText(Path.Combine(local, "WelmeTec", "models", "a.set"), "{}");
+            start.EnvironmentVariables["XDG_DATA_HOME"] = local;
             ChannelServices.RegisterChannel(new IpcClientChannel(), false);
             var bridge = (IRalritraTakeoffIPCInterface)Activator.GetObject(typeof(IRalritraTakeoffIPCInterface),
                 $"ipc://WelmeTecPort:{Process.GetCurrentProcess().SessionId}/WelmeTec.rem");
@@ -49,6 +55,10 @@ namespace WelmeTec.Tests
                     program.WaitForExit();
                 }
             }
+            Assert.True(File.Exists(Path.Combine(moved, "a.set")));
+            Assert.False(Directory.Exists(Path.Combine(local, "WelmeTec")));
+            Directory.Delete(moved, true);
+            Directory.Delete(local, true);
         }
 
         /// <summary>

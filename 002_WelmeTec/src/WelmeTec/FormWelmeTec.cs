@@ -236,9 +236,11 @@ namespace WelmeTec
 
         private void connectToAssembleSiteToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            FormLogin vl = new FormLogin();
-            LoginController vc = new LoginController(vl, vl, Program._TheLoginModel, _isLoggedIn);
-            vl.ShowDialog();
+            using (FormLogin vl = new FormLogin())
+            {
+                LoginController vc = new LoginController(vl, vl, Program._TheLoginModel, _isLoggedIn);
+                vl.ShowDialog();
+            }
         }
 
         private void viewsToolStripMenuItem_DropDownItemClicked(object sender, ToolStripItemClickedEventArgs e)
@@ -1217,11 +1219,13 @@ namespace WelmeTec
         /// </summary>
         private void specifyParametersFileLocationToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            FormParametersLocationDialog form = new FormParametersLocationDialog();
-            form.Location = Program.DataLocation;
-            if (form.ShowDialog() == DialogResult.OK)
+            using (FormParametersLocationDialog form = new FormParametersLocationDialog())
             {
-                Program.SaveParametersLocation(form.Location);
+                form.Location = Program.DataLocation;
+                if (form.ShowDialog() == DialogResult.OK)
+                {
+                    Program.SaveParametersLocation(form.Location);
+                }
             }
         }
     }

@@ -144,6 +144,10 @@ namespace WelmeTec
                     fileInfo.Delete();
                 }
             }
+            foreach (var dirPath in Directory.GetDirectories(fromDirName))
+            {
+                MoveDirectoryAndContents(dirPath, toDirName + @"\" + Path.GetFileName(dirPath));
+            }
             fromDir.Delete();
             _logger.Info("Deleted directory " + fromDir.FullName);
         }

@@ -74,8 +74,9 @@ namespace WelmeTec
         return false;
       }
 
-      // A known but inactive project becomes the active one. This path still returns false.
-      Program._TheWelmeTecModel.SetProjectId(project.Id);
+      // A known but inactive project becomes the active one, on the UI thread. This path still
+      // returns false.
+      Program._TheFormWelmeTec.Invoke(new Action(() => Program._TheWelmeTecModel.SetProjectId(project.Id)));
 
       return false;
     }
@@ -197,6 +198,13 @@ namespace WelmeTec
       // Warn some things were not as expected in the project.
 
       StringWriter sw = null;
+
+      if (unMappedeTakeoffTypes.Count() > 0)
+      {
+        sw = sw ?? new StringWriter();
+        sw.WriteLine("Unable to find the following eTakeoff type mappings in the project.");
+        unMappedeTakeoffTypes.ToList().ForEach(t => sw.WriteLine(t));
+      }
 
       if (invalidProperties.Count() > 0)
       {

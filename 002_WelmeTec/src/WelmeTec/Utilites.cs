@@ -24,16 +24,17 @@ namespace WelmeTec
             string result = Convert.ToDouble(string.Format("{0:G" + significant_digits.ToString() + "}", value)).ToString("F99");
             // strip off trailing zeros
             result = result.TrimEnd(new char[] { '0' });
-            // remove all leading zeros
-            string stripped = result.Replace(".", "").TrimStart(new char[] { '0' });
+            // remove the sign and all leading zeros
+            string separator = System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
+            string stripped = result.Replace(separator, "").TrimStart(new char[] { '-', '0' });
             
             // if there are fewer significant_digits than 'stripped' then pad with zeros
             if (significant_digits > stripped.Length)
             {
                 result += new String('0', significant_digits - stripped.Length);
             }
-            // if there are more significant_digits than 'stripped', but stripped has a trailing period, remove it - eg 10. vs 10.0
-            else if(significant_digits < stripped.Length && result.EndsWith("."))
+            // if there are more significant_digits than 'stripped', but it has a trailing separator, remove it - eg 10. vs 10.0
+            else if(significant_digits < stripped.Length && result.EndsWith(separator))
             {
                     result = result.Substring(0, result.Length - 1); //remove last character
             }

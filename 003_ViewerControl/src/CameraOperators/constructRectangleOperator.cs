@@ -248,7 +248,8 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 		public override bool OnTouchUp(TouchState in_state)
 		{
 			Touch[] touches = in_state.GetActiveEvent().Touches;
-			if (touches.Length == 0)
+			// A release that no tracked touch-down started, such as a double-tap, builds nothing.
+			if (touches.Length == 0 || tracked_touch_ID == -1)
 				return false;
 
 			Touch ev_loc = touches[0];

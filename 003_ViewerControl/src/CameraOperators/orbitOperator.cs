@@ -59,7 +59,7 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 			boundA.ShowVolume(out sphereA, out cuboidA);
 
 			//arbitrarily making the walk speed a 10th of the larger bounding dimension, scaled oddly
-			walkSpeed = (float)(System.Math.Max(System.Math.Max(cuboidA.max.x, cuboidA.max.y), cuboidA.max.z) / 10.0);
+			walkSpeed = (float)(System.Math.Max(System.Math.Max(cuboidA.max.x - cuboidA.min.x, cuboidA.max.y - cuboidA.min.y), cuboidA.max.z - cuboidA.min.z) / 10.0);
 		}
 
 		/// <summary>
@@ -247,7 +247,7 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 					SelectionResults results = new SelectionResults();
 					// A hit sets the orbit point under the cursor; a miss resets it to NaN so the
 					// target is used.
-					ulong selectResult = windowKey.GetSelectionControl().SelectByPoint(outWinPoint, out results);
+					ulong selectResult = windowKey.GetSelectionControl().SelectByPoint(outWinPoint, selectionOptions, out results);
 
 					if (selectResult != 0)
 					{
@@ -301,10 +301,10 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 				{
 					operator_active = true;
 					keyPath.ConvertCoordinate(Coordinate.Space.Window, in_state.GetLocation(), Coordinate.Space.WindowPixel, out movePosition);
-					time = DateTime.Now;//reset walk time
 
 					if (isWalking == false)
 					{
+						time = DateTime.Now;//reset walk time
 						isWalking = true;
 						walkTimer.Change(0, 250 / fps);
 					}

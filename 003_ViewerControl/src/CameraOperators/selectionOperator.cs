@@ -53,8 +53,6 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
                     optionsControl.SetAlgorithm(Selection.Algorithm.Visual);
                     optionsControl.SetLevel(Selection.Level.Segment);
 
-                    // This kit is filled in but never passed to SelectByPoint, which uses the
-                    // window's options set just above.
                     SelectionOptionsKit optionsKit = new SelectionOptionsKit();
                     optionsKit.SetProximity(0.01f);
                     optionsKit.SetInternalLimit(1);
@@ -64,7 +62,7 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
                     Point point = (Point)in_state.GetLocation();
                     SelectionResults results = new SelectionResults();
 
-                    ulong selected_count = win.GetSelectionControl().SelectByPoint(point, out results);
+                    ulong selected_count = win.GetSelectionControl().SelectByPoint(point, optionsKit, out results);
                     // Shift and Control are handed to the viewer to decide how this result merges
                     // with the current selection.
                     _viewer.Highlight(bShift, bControl, results);

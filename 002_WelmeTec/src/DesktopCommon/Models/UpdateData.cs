@@ -192,10 +192,11 @@ namespace Assemble.Desktop.Common.Models
 
             // XOR combines the entries, so the result does not depend on enumeration order. The
             // key is rotated left 2 bits so that swapping a key with its value changes the hash.
+            _hashCode = 0;
             foreach (var kvp in _values)
             {
-                // Uses a case-sensitive string hash although keys match case-insensitively.
-                int keyHash = kvp.Key.GetHashCode();
+                // Keys match case-insensitively, so their hash ignores case too.
+                int keyHash = StringComparer.OrdinalIgnoreCase.GetHashCode(kvp.Key);
                 int valueHash = kvp.Value != null ? kvp.Value.GetHashCode() : 0;
                 _hashCode ^= ShiftAndWrap(keyHash, 2) ^ valueHash;
             }

@@ -140,8 +140,7 @@ namespace Assemble.Desktop.Login.Models
 
             var p = obj as LoginParams;
 
-            // Case-insensitive comparison, while GetHashCode uses case-sensitive string hashes, so
-            // two instances differing only in case compare equal but can hash differently.
+            // Case-insensitive comparison, as in GetHashCode.
             return String.Equals(URI, p.URI, StringComparison.CurrentCultureIgnoreCase) && String.Equals(UserName, p.UserName, StringComparison.CurrentCultureIgnoreCase);
         }
 
@@ -175,8 +174,8 @@ namespace Assemble.Desktop.Login.Models
 
         public override int GetHashCode()
         {
-            // XOR of both hashes; a null part contributes 0.
-            return (URI?.GetHashCode()??0) ^ (UserName?.GetHashCode()??0); 
+            // XOR of both case-insensitive hashes; a null part contributes 0.
+            return (URI == null ? 0 : StringComparer.CurrentCultureIgnoreCase.GetHashCode(URI)) ^ (UserName == null ? 0 : StringComparer.CurrentCultureIgnoreCase.GetHashCode(UserName)); 
         }
     }
     /// <summary>

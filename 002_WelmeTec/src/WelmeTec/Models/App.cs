@@ -70,6 +70,7 @@ namespace WelmeTec.Models
             // The user name is cleared before observers are told, so the (false, true) event sees
             // a signed-out state.
             LoginParams.UserName = string.Empty;
+            _Client?.Dispose();
             _Client = null;
             // Observers must be attached before this; an empty event field throws here.
             _LoginStatusEventHandler(this, new LoginEventArgs(false, true));
@@ -88,6 +89,7 @@ namespace WelmeTec.Models
             }
             var authServer = System.Threading.Tasks.Task.Run(() => AssembleCredentials.GetAuthority(site)).Result;                
             var uc = System.Threading.Tasks.Task.Run(() => AssembleCredentials.Authorize(authServer, "eTakeoff", site, username, false)).Result;
+            _Client?.Dispose();
             if (!string.IsNullOrEmpty(uc.Email))
             {
                 if (LoginParams == null)

@@ -433,8 +433,8 @@ namespace WelmeTec.Models
         }
 
         /// <summary>
-        /// When a TypeName column is present it always replaces Type. It also fills in for a blank
-        /// Type. A row without a TypeName key and with a blank Type would throw on the lookup.
+        /// Type is taken as the property pane takes it; a TypeName column fills in for a blank
+        /// Type.
         /// </summary>
         private static string GeteTakeoffType(Dictionary<string, string> r)
         {
@@ -443,7 +443,7 @@ namespace WelmeTec.Models
             string type = r[_Type];
 
             // Because they presumably have a badly modeled content
-            if (string.IsNullOrWhiteSpace(type) || r.ContainsKey(_TypeName))
+            if (string.IsNullOrWhiteSpace(type) && r.ContainsKey(_TypeName))
             {
                 type = r[_TypeName];
             }
@@ -510,7 +510,7 @@ namespace WelmeTec.Models
 		/// </summary>
 		public void SetTakeoffMapping(string takeoffType, List<PropertyNameValue> mappings)
 		{
-			if (_TakeoffTypeMappings == null)
+			if (GetTakeoffTypeMappings() == null)
             {
                 _TakeoffTypeMappings = new Dictionary<string, List<string>>();
             }
@@ -733,9 +733,8 @@ namespace WelmeTec.Models
                 else
                 {
                     // A mapped variable that is no longer a known property is recorded as
-                    // "type->propertyId" and left out of the object. This path needs a non-null
-                    // collector.
-                    inValidProperties.Add(row[_eTakeoffTypeId] + "->" + tv);
+                    // "type->propertyId" when a collector is given, and left out of the object.
+                    inValidProperties?.Add(row[_eTakeoffTypeId] + "->" + tv);
                 }
             }
             return a;
@@ -799,10 +798,11 @@ namespace WelmeTec.Models
         #region Clean up
 
         /// <summary>
-        /// Drops the client reference without disposing it.
+        /// Disposes the client and drops it.
         /// </summary>
         public void Reset()
         {
+            _Client?.Dispose();
             _Client = null;
             _Projects = null;
             _Project = null;
@@ -818,6 +818,7 @@ namespace WelmeTec.Models
             if (disposing)
             {
                 _clientSemaphore.Dispose();
+                _Client?.Dispose();
             }
         }
         public void Dispose()
