@@ -19,7 +19,6 @@ namespace HPS
     public class WindowKey
     {
         private View view;
-        private readonly SelectionOptionsKit options = new SelectionOptionsKit();
         internal int width;
         internal int height;
 
@@ -46,7 +45,7 @@ namespace HPS
 
         public SelectionOptionsControl GetSelectionOptionsControl()
         {
-            return new SelectionOptionsControl(options);
+            return new SelectionOptionsControl();
         }
 
         public SelectionControl GetSelectionControl()
@@ -192,14 +191,13 @@ namespace HPS
         public SelectionOptionsKit SetRelatedLimit(int in_limit) { return this; }
     }
 
-    /// <summary>A window's own selection options: kept, and not used by the stand-in's selections, which take the kit they are given.</summary>
+    /// <summary>A window's own selection options: taken and not used, as the stand-in's selections use the kit they are given.</summary>
     public class SelectionOptionsControl
     {
-        private readonly SelectionOptionsKit options;
-        internal SelectionOptionsControl(SelectionOptionsKit in_options) { options = in_options; }
+        internal SelectionOptionsControl() { }
 
-        public SelectionOptionsControl SetAlgorithm(Selection.Algorithm in_algorithm) { options.SetAlgorithm(in_algorithm); return this; }
-        public SelectionOptionsControl SetLevel(Selection.Level in_level) { options.SetLevel(in_level); return this; }
+        public SelectionOptionsControl SetAlgorithm(Selection.Algorithm in_algorithm) { return this; }
+        public SelectionOptionsControl SetLevel(Selection.Level in_level) { return this; }
     }
 
     /// <summary>
