@@ -88,13 +88,11 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 			Vector magnitude = new Vector(Math.Abs(delta.x) / halfwindow, Math.Abs(delta.y) / halfwindow, 0);
 
 			//'equivalize' timer tick intervals
-			 DateTime current = DateTime.Now;
 			timeDelta = DateTime.Now - time;
-			// Seconds since the last tick despite the name, so speed does not depend on how often
-			// the timer fires.
-			float milliseconds = (float)timeDelta.TotalMilliseconds/1000.0f;
-			float tickWalkSpeed = walkSpeed * milliseconds;
-			float tickWalkSpin = walkSpeedScalar * milliseconds * magnitude.x * 0.25f;//idk why 0.25
+			// Seconds since the last tick, so speed does not depend on how often the timer fires.
+			float seconds = (float)timeDelta.TotalMilliseconds/1000.0f;
+			float tickWalkSpeed = walkSpeed * seconds;
+			float tickWalkSpin = walkSpeedScalar * seconds * magnitude.x * 0.25f;//idk why 0.25
 
 			//camera data for later calculations
 			Point position = new Point(); cm.ShowPosition(out position);
@@ -317,8 +315,8 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 					Point delta = new Point(movePosition.x - prev.x, movePosition.y - prev.y, 0);
 					// Half a degree per pixel; horizontal motion is negated so dragging right
 					// turns the view the other way.
-					Point turnable = new Point(-delta.x * degreesPerPixel, delta.y * degreesPerPixel, 0);
-					RotateCamera(turnable, orbitPosition, initialPosition);
+					Point turnTilt = new Point(-delta.x * degreesPerPixel, delta.y * degreesPerPixel, 0);
+					RotateCamera(turnTilt, orbitPosition, initialPosition);
 					GetAttachedView().Update();
 				}
 
@@ -332,7 +330,7 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 		/// Rotates about world Z by turnTilt.x, then about the screen's horizontal axis by
 		/// turnTilt.y, both around the given pivot.
 		/// </summary>
-		private void RotateCamera(Point turnTilt, Point delta, Point initialPosition)
+		private void RotateCamera(Point turnTilt, Point pivot, Point initialPosition)
 		{
 			View viewA = base.GetAttachedView();
 			SegmentKey segKeyA = viewA.GetSegmentKey();
@@ -347,19 +345,19 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 
 			// Writes the target into the caller's point, so orbitPosition itself takes the target
 			// value and stays so until the next press.
-			if (float.IsNaN(delta.x)) //if the orbit point was NaN
+			if (float.IsNaN(pivot.x)) //if the orbit point was NaN
 			{//it was invalid, so don't orbit around that point, orbit around the target instead. Do this manually, < 12 API has this logic in SetCenterOfTrackball
-				delta.x = target.x;
-				delta.y = target.y;
-				delta.z = target.z;
+				pivot.x = target.x;
+				pivot.y = target.y;
+				pivot.z = target.z;
 			}
 
-			position.x -= delta.x;
-			position.y -= delta.y;
-			position.z -= delta.z;
-			target.x -= delta.x;
-			target.y -= delta.y;
-			target.z -= delta.z;
+			position.x -= pivot.x;
+			position.y -= pivot.y;
+			position.z -= pivot.z;
+			target.x -= pivot.x;
+			target.y -= pivot.y;
+			target.z -= pivot.z;
 
 			Vector upVector = new Vector(); cm.ShowUpVector(out upVector);
 			Vector normal = (target - position).Normalize(false);
@@ -373,23 +371,23 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 			target = matrixKit.Transform(target);
 			upVector = matrixKit.Transform(upVector).Normalize(false);
 
-			position.x += delta.x;
-			position.y += delta.y;
-			position.z += delta.z;
-			target.x += delta.x;
-			target.y += delta.y;
-			target.z += delta.z;
+			position.x += pivot.x;
+			position.y += pivot.y;
+			position.z += pivot.z;
+			target.x += pivot.x;
+			target.y += pivot.y;
+			target.z += pivot.z;
 			cm.SetPosition(position);
 			cm.SetTarget(target);
 			cm.SetUpVector(upVector);
 			segKeyA.SetCamera(cm);
 
-			position.x -= delta.x;
-			position.y -= delta.y;
-			position.z -= delta.z;
-			target.x -= delta.x;
-			target.y -= delta.y;
-			target.z -= delta.z;
+			position.x -= pivot.x;
+			position.y -= pivot.y;
+			position.z -= pivot.z;
+			target.x -= pivot.x;
+			target.y -= pivot.y;
+			target.z -= pivot.z;
 
 			//TILT up down
 			PixelPoint origin = new PixelPoint(0f, 0f);
@@ -402,7 +400,7 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 
 			// Two pixels 10 apart on one row give a world vector along the screen's horizontal,
 			// used as the tilt axis.
-			Vector opb = op - op2; axis = opb;
+			axis = op - op2;
 			matrixKit = HPS.MatrixKit.GetDefault();
 			matrixKit = matrixKit.RotateOffAxis(axis, turnTilt.y);
 			position = matrixKit.Transform(position);
@@ -413,12 +411,12 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 			// camera flipping over the top; the spin is already applied.
 			if (upVector.z >= -1e-05)
 			{
-				position.x += delta.x;
-				position.y += delta.y;
-				position.z += delta.z;
-				target.x += delta.x;
-				target.y += delta.y;
-				target.z += delta.z;
+				position.x += pivot.x;
+				position.y += pivot.y;
+				position.z += pivot.z;
+				target.x += pivot.x;
+				target.y += pivot.y;
+				target.z += pivot.z;
 				cm.SetPosition(position);
 				cm.SetTarget(target);
 				cm.SetUpVector(upVector);

@@ -100,18 +100,18 @@ namespace Assemble.Desktop.ViewerControl.CameraOperators
 			if (tracked_touch_ID == -1 || touches.Length == 0)
 				return false;
 
-			bool token = false;
+			bool found = false;
 			Touch curTouch = touches[0];
 			for (int i=0, l=touches.Length; i<l; ++i)
 			{
 				if (touches[i].ID == tracked_touch_ID)
 				{
 					curTouch = touches[i];
-					token = true;
+					found = true;
 					break;
 				}
 			}
-			if (!token)
+			if (!found)
 				return false;
 
 			//pan
