@@ -204,7 +204,7 @@ namespace WelmeTec
         /// <summary>
         /// A null project disables both menus. Refresh stays off until ViewChanged loads a view.
         /// </summary>
-        public void ProjectChanged(IWelmeTecModel aebm, WelmeTecModelProjectsEventArgs e)
+        public void ProjectChanged(IWelmeTecModel model, WelmeTecModelProjectsEventArgs e)
         {
             projectsToolStripMenuItem.Enabled = e.Project != null;
             viewsToolStripMenuItem.Enabled = e.Project != null;
@@ -225,7 +225,7 @@ namespace WelmeTec
         /// <summary>
         /// Loading the view enables Refresh, which reloads the same view.
         /// </summary>
-        public void ViewChanged(IWelmeTecModel aetbm, WelmeTecModelViewsEventArgs e)
+        public void ViewChanged(IWelmeTecModel model, WelmeTecModelViewsEventArgs e)
         {
             toolStripStatusLabelView.Text = "View: " + e.View.Name;
             hoopsViewControl1.Focus();
@@ -261,7 +261,7 @@ namespace WelmeTec
             }
         }
 
-        public void GridDataChanged(IWelmeTecModel aetbm, WelmeTecModelGridEventArgs e)
+        public void GridDataChanged(IWelmeTecModel model, WelmeTecModelGridEventArgs e)
         {
             treeListViewData.SetObjects(e.TreeGridData);
             treeListViewData.AutoResizeColumns(ColumnHeaderAutoResizeStyle.ColumnContent);
@@ -273,7 +273,7 @@ namespace WelmeTec
         /// column, and RebuildColumns applies them. Rows are cleared and mapping save disabled
         /// until new data arrives.
         /// </summary>
-        public void ColumnsChanged(IWelmeTecModel aetbm, WelmeTecModelColumnEventArgs e)
+        public void ColumnsChanged(IWelmeTecModel model, WelmeTecModelColumnEventArgs e)
         {
             treeListViewData.AllColumns = null;
             treeListViewData.ClearObjects();
@@ -483,7 +483,7 @@ namespace WelmeTec
         /// properties, are nested by ParameterGroup; type properties and the rest are listed flat.
         /// The roots are shown as paroot, proot, ptroot, moroot, not in the order they are built.
         /// </summary>
-        public void PropertiesChanged(IWelmeTecModel aebm, WelmeTecModelPropertyEventArgs e)
+        public void PropertiesChanged(IWelmeTecModel model, WelmeTecModelPropertyEventArgs e)
         {
             PropertyNameGroup paroot = new PropertyNameGroup(PropertyNameGroup._AssemblePropertyGroup);
             PropertyNameGroup ptroot = new PropertyNameGroup(PropertyNameGroup._TypePropertyGroup);
@@ -668,7 +668,7 @@ namespace WelmeTec
             }
         }
 
-        public void ViewsChanged(IWelmeTecModel aebm, WelmeTecModelViewsEventArgs e)
+        public void ViewsChanged(IWelmeTecModel model, WelmeTecModelViewsEventArgs e)
         {
             viewsToolStripMenuItem.DropDownItems.Clear();
             // The menu is cleared before this check, so a project without views leaves the menu

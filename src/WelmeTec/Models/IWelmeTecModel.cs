@@ -54,12 +54,12 @@ namespace WelmeTec.Models
     /// </summary>
     public interface IWelmeTecObserver
     {
-        void PropertiesChanged(IWelmeTecModel aebm, WelmeTecModelPropertyEventArgs e);
-        void ViewChanged(IWelmeTecModel aebm, WelmeTecModelViewsEventArgs e);
-        void ViewsChanged(IWelmeTecModel aebm, WelmeTecModelViewsEventArgs e);
-        void GridDataChanged(IWelmeTecModel aebm, WelmeTecModelGridEventArgs e);
-        void ColumnsChanged(IWelmeTecModel aebm, WelmeTecModelColumnEventArgs e);
-        void ProjectChanged(IWelmeTecModel aebm, WelmeTecModelProjectsEventArgs e);
-        void ProjectsChanged(IWelmeTecModel aebm, WelmeTecModelProjectsEventArgs e);
+        void PropertiesChanged(IWelmeTecModel model, WelmeTecModelPropertyEventArgs e);
+        void ViewChanged(IWelmeTecModel model, WelmeTecModelViewsEventArgs e);
+        void ViewsChanged(IWelmeTecModel model, WelmeTecModelViewsEventArgs e);
+        void GridDataChanged(IWelmeTecModel model, WelmeTecModelGridEventArgs e);
+        void ColumnsChanged(IWelmeTecModel model, WelmeTecModelColumnEventArgs e);
+        void ProjectChanged(IWelmeTecModel model, WelmeTecModelProjectsEventArgs e);
+        void ProjectsChanged(IWelmeTecModel model, WelmeTecModelProjectsEventArgs e);
     }
 }

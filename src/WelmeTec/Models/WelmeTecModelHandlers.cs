@@ -4,11 +4,11 @@ namespace WelmeTec.Models
     /// One handler per model event; each list event has a singular partner using the same event
     /// argument type.
     /// </summary>
-    public delegate void WelmeTecViewsHandler(IWelmeTecModel iaebm, WelmeTecModelViewsEventArgs e);
-    public delegate void WelmeTecViewHandler(IWelmeTecModel iaebm, WelmeTecModelViewsEventArgs e);
-    public delegate void WelmeTecGridHandler(IWelmeTecModel iaebm, WelmeTecModelGridEventArgs e);
-    public delegate void WelmeTecColumnHandler(IWelmeTecModel iaebm, WelmeTecModelColumnEventArgs e);
-    public delegate void WelmeTecProjectsHandler(IWelmeTecModel iaebm, WelmeTecModelProjectsEventArgs e);
-    public delegate void WelmeTecProjectHandler(IWelmeTecModel iaebm, WelmeTecModelProjectsEventArgs e);
-    public delegate void WelmeTecPropertyHandler(IWelmeTecModel iaebm, WelmeTecModelPropertyEventArgs e);
+    public delegate void WelmeTecViewsHandler(IWelmeTecModel model, WelmeTecModelViewsEventArgs e);
+    public delegate void WelmeTecViewHandler(IWelmeTecModel model, WelmeTecModelViewsEventArgs e);
+    public delegate void WelmeTecGridHandler(IWelmeTecModel model, WelmeTecModelGridEventArgs e);
+    public delegate void WelmeTecColumnHandler(IWelmeTecModel model, WelmeTecModelColumnEventArgs e);
+    public delegate void WelmeTecProjectsHandler(IWelmeTecModel model, WelmeTecModelProjectsEventArgs e);
+    public delegate void WelmeTecProjectHandler(IWelmeTecModel model, WelmeTecModelProjectsEventArgs e);
+    public delegate void WelmeTecPropertyHandler(IWelmeTecModel model, WelmeTecModelPropertyEventArgs e);
 }
