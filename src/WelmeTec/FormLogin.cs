@@ -26,7 +26,7 @@ namespace WelmeTec
             _logger.Trace("End method:FormLogin");
         }
 
-        public void LoginStatusChanged(ILoginModel projectConfig, LoginEventArgs e)
+        public void LoginStatusChanged(ILoginModel loginModel, LoginEventArgs e)
         {
             _logger.Trace("Begin method:LoginStatusChanged");
             buttonLogin.Enabled = e.ReadyForLogin;

@@ -178,7 +178,7 @@ namespace WelmeTec
         /// controller and empties the project and view menus. Logging in only sets up the client;
         /// ProjectsChanged fills the project menu later.
         /// </summary>
-        public void LoginStatusChanged(ILoginModel projectConfig, LoginEventArgs e)
+        public void LoginStatusChanged(ILoginModel loginModel, LoginEventArgs e)
         {
             projectsToolStripMenuItem.Enabled = e.LoggedIn;
             viewsToolStripMenuItem.Enabled = e.LoggedIn;
@@ -281,8 +281,8 @@ namespace WelmeTec
             // AssembleName, TakeoffType and TakeoffQuantity must be keys in e.Properties.
             // AddTreeListDataCol reads their header text from that dictionary, and its indexer
             // throws for a missing key.
-            var assemvmnCol = AddTreeListDataCol(_AssembleName, e.Properties);
-            assemvmnCol.ImageGetter = (object row) => { return GetAssignedImage(row); };
+            var assembleNameCol = AddTreeListDataCol(_AssembleName, e.Properties);
+            assembleNameCol.ImageGetter = (object row) => { return GetAssignedImage(row); };
             AddTreeListDataCol("TakeoffType", e.Properties);
             AddTreeListDataCol(_TakeOffQuantity, e.Properties);
             AddTreeListDataCol(_TakeOffUnitAbbreviation, e.Properties);
@@ -305,8 +305,8 @@ namespace WelmeTec
         /// </summary>
         private Image GetAssignedImage(object row)
         {
-            TreeData fg = row as TreeData;
-            if (fg.Assigned)
+            TreeData td = row as TreeData;
+            if (td.Assigned)
             {
                 return imageList1.Images["assigned"];
             }
@@ -490,7 +490,7 @@ namespace WelmeTec
             PropertyNameGroup proot = new PropertyNameGroup(PropertyNameGroup._ModelPropertyGroup);
             PropertyNameGroup moroot = new PropertyNameGroup(PropertyNameGroup._MiscPropertyGroup);
             Dictionary<string, PropertyNameGroup> prootdict = new Dictionary<string, PropertyNameGroup>();
-            Dictionary<string, PropertyNameGroup> paroodict = new Dictionary<string, PropertyNameGroup>();
+            Dictionary<string, PropertyNameGroup> parootdict = new Dictionary<string, PropertyNameGroup>();
             // mapped is created only when e.MappedProps is set. AddProperty adds to it only under
             // the same condition, so it is never touched while null.
             List<PropertyNameValue> mapped = null;
@@ -504,7 +504,7 @@ namespace WelmeTec
                 e.PropIdToPropDict.TryGetValue(pr.Name, out p);
                 if (pr.IsAssemble || pr.Source == DetailsProperty.DetailsPropertySources.Custom)
                 {
-                    AddPropToGroup(e, paroot, paroodict, mapped, pr);
+                    AddPropToGroup(e, paroot, parootdict, mapped, pr);
                 }
                 else if (pr.IsTypeProperty)
                 {
@@ -603,8 +603,8 @@ namespace WelmeTec
             try
             {
                 Cursor = Cursors.WaitCursor;
-                string meTakeoffType = GetTakeoffType();
-                _Controller.SetTakeoffMapping(meTakeoffType, treeListViewProperties.SelectedObjects.Cast<PropertyNameValue>().ToList());
+                string takeoffType = GetTakeoffType();
+                _Controller.SetTakeoffMapping(takeoffType, treeListViewProperties.SelectedObjects.Cast<PropertyNameValue>().ToList());
             }
             catch (Exception ex)
             {
@@ -628,10 +628,10 @@ namespace WelmeTec
                 PropertyNameGroup pg = pnv as PropertyNameGroup;
                 foreach (PropertyNameValue pn in pg.Children)
                 {
-                    string etotp = GeteTakeoffType(pn);
-                    if (etotp != null)
+                    string takeoffType = GeteTakeoffType(pn);
+                    if (takeoffType != null)
                     {
-                        return etotp;
+                        return takeoffType;
                     }
                 }
             }
@@ -646,10 +646,10 @@ namespace WelmeTec
         {
             foreach(object x in treeListViewProperties.Objects)
             {
-                string etotp;
-                if ((etotp = GeteTakeoffType(x as PropertyNameValue)) != null)
+                string takeoffType;
+                if ((takeoffType = GeteTakeoffType(x as PropertyNameValue)) != null)
                 {
-                    return etotp;
+                    return takeoffType;
                 }
             }
             throw new WelmeTecException("Unable to find eTakeoff Type in Properties.");
@@ -659,7 +659,7 @@ namespace WelmeTec
         /// Menu entries carry only the project name, and the click handler passes that text on.
         /// Projects sharing a name cannot be told apart in this menu.
         /// </summary>
-        public void ProjectsChanged(IWelmeTecModel projectConfig, WelmeTecModelProjectsEventArgs e)
+        public void ProjectsChanged(IWelmeTecModel model, WelmeTecModelProjectsEventArgs e)
         {
             projectsToolStripMenuItem.DropDownItems.Clear();
             foreach (var v in e.Projects.OrderBy(p => p.ProjectName).ToList())
@@ -813,9 +813,9 @@ namespace WelmeTec
 
                 // Old items are unhooked before they are dropped, so none keeps a handler pointing
                 // at this form.
-                foreach (var xx in recentSiteProjectViewToolStripMenuItem.DropDownItems)
+                foreach (var item in recentSiteProjectViewToolStripMenuItem.DropDownItems)
                 {
-                    (xx as ToolStripMenuItem).Click -= recentSiteProjectViewToolStringMenuItem_Click;
+                    (item as ToolStripMenuItem).Click -= recentSiteProjectViewToolStringMenuItem_Click;
                 }
                 recentSiteProjectViewToolStripMenuItem.DropDownItems.Clear();
                 foreach (var ps in projectSettings)

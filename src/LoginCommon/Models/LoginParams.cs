@@ -26,10 +26,10 @@ namespace Assemble.Desktop.Login.Models
 
             // A null or empty entropy string passes null to DPAPI, so "" and null protect
             // identically and either one unprotects the other's output.
-            byte[] encryptedPassword = System.Text.Encoding.UTF8.GetBytes(password), entropyBytes = string.IsNullOrEmpty(optionalEntropy) ? null : Encoding.UTF8.GetBytes(optionalEntropy);
+            byte[] passwordBytes = System.Text.Encoding.UTF8.GetBytes(password), entropyBytes = string.IsNullOrEmpty(optionalEntropy) ? null : Encoding.UTF8.GetBytes(optionalEntropy);
             // With the default CurrentUser scope the blob can be decrypted only under the same
             // Windows user account on the same machine.
-            byte[] encryptedRawBytes = System.Security.Cryptography.ProtectedData.Protect(encryptedPassword, entropyBytes, scope);
+            byte[] encryptedRawBytes = System.Security.Cryptography.ProtectedData.Protect(passwordBytes, entropyBytes, scope);
             return Convert.ToBase64String(encryptedRawBytes);
         }
 
@@ -76,9 +76,9 @@ namespace Assemble.Desktop.Login.Models
             get; set;
         }
 
-        public LoginParams(string uRI, string userName)
+        public LoginParams(string uri, string userName)
         {
-            URI = uRI;
+            URI = uri;
             UserName = userName;
         }
 

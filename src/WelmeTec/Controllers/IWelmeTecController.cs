@@ -17,7 +17,7 @@ namespace WelmeTec.Controllers
     /// </summary>
     public interface IWelmeTecController
     {
-        void LoadView(HoopsViewControl hoopsViewControl1);
+        void LoadView(HoopsViewControl hoopsViewControl);
         TreeData GetTreeData(AssembleId id);
         TreeData GetTreeData(string hoopsViewId);
         void ShowProperties(HashSet<AssembleId> selectedIDs);

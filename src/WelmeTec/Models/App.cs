@@ -47,9 +47,9 @@ namespace WelmeTec.Models
             get { return _Client; }
         }
 
-        public void Attach(ILoginObserver iplo)
+        public void Attach(ILoginObserver observer)
         {
-            _LoginStatusEventHandler += iplo.LoginStatusChanged;
+            _LoginStatusEventHandler += observer.LoginStatusChanged;
         }
 
         /// <summary>
@@ -194,9 +194,9 @@ namespace WelmeTec.Controllers
             _WelmeTecModel.SetViewName(e.ViewName, Program._TheLoginModel.LoginParams);
         }
 
-        public void LoadView(HoopsViewControl hoopsViewControl1)
+        public void LoadView(HoopsViewControl hoopsViewControl)
         {
-            _WelmeTecModel.LoadView(hoopsViewControl1);
+            _WelmeTecModel.LoadView(hoopsViewControl);
         }
 
         public TreeData GetTreeData(AssembleId id)

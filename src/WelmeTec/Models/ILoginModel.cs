@@ -10,7 +10,7 @@ namespace WelmeTec.Models
     public interface ILoginModel
     {
         LoginParams LoginParams { get; }
-        void Attach(ILoginObserver iplo);
+        void Attach(ILoginObserver observer);
         void Logout(string site);
         AssembleClient Login(string site);
         void SetLoginParams(LoginParams projectLoginParams);
@@ -25,6 +25,6 @@ namespace WelmeTec.Models
     /// </summary>
     public interface ILoginObserver
     {
-        void LoginStatusChanged(ILoginModel projectConfig, LoginEventArgs e);
+        void LoginStatusChanged(ILoginModel loginModel, LoginEventArgs e);
     }
 }

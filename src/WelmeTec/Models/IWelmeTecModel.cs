@@ -15,14 +15,14 @@ namespace WelmeTec.Models
     /// </summary>
     public interface IWelmeTecModel
     {
-        void Attach(IWelmeTecObserver iplo);
+        void Attach(IWelmeTecObserver observer);
         void SetViewName(string viewName, LoginParams loginParams);
         /// <summary>
         /// Throws InvalidOperationException when the id is not found; the controller relies on
         /// this.
         /// </summary>
         void SetViewId(int viewId, LoginParams loginParams);
-        void LoadView(HoopsViewControl hoopsViewControl1);
+        void LoadView(HoopsViewControl hoopsViewControl);
         TreeData GetTreeData(AssembleId id);
         TreeData GetTreeData(string hoopsViewerId);
         void ShowProperties(HashSet<AssembleId> selectedIDs);

@@ -19,8 +19,8 @@ namespace WelmeTec.Models
         internal static string GetSettingsFileName()
         {
             var path = Program.DataLocation;
-            if (!Directory.Exists((string)path))
-                Directory.CreateDirectory((string)path);
+            if (!Directory.Exists(path))
+                Directory.CreateDirectory(path);
             return path + "\\welmeTec.set";
         }
 

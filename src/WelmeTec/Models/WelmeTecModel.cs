@@ -128,22 +128,22 @@ namespace WelmeTec.Models
         private event WelmeTecProjectHandler _WelmeTecProjectHandler;
         private event WelmeTecViewsHandler _WelmeTecViewsHandler;
         private event WelmeTecViewHandler _WelmeTecViewHandler;
-        public void Attach(IWelmeTecObserver iaebo)
+        public void Attach(IWelmeTecObserver observer)
         {
             _WelmeTecGridHandler +=
-                new WelmeTecGridHandler(iaebo.GridDataChanged);
+                new WelmeTecGridHandler(observer.GridDataChanged);
             _WelmeTecColumnHandler +=
-                new WelmeTecColumnHandler(iaebo.ColumnsChanged);
+                new WelmeTecColumnHandler(observer.ColumnsChanged);
             _WelmeTecPropertyHandler +=
-                new WelmeTecPropertyHandler(iaebo.PropertiesChanged);
+                new WelmeTecPropertyHandler(observer.PropertiesChanged);
             _WelmeTecProjectsHandler +=
-                new WelmeTecProjectsHandler(iaebo.ProjectsChanged);
+                new WelmeTecProjectsHandler(observer.ProjectsChanged);
             _WelmeTecProjectHandler +=
-                new WelmeTecProjectHandler(iaebo.ProjectChanged);
+                new WelmeTecProjectHandler(observer.ProjectChanged);
             _WelmeTecViewsHandler +=
-                new WelmeTecViewsHandler(iaebo.ViewsChanged);
+                new WelmeTecViewsHandler(observer.ViewsChanged);
             _WelmeTecViewHandler +=
-                new WelmeTecViewHandler(iaebo.ViewChanged);
+                new WelmeTecViewHandler(observer.ViewChanged);
         }
 #pragma warning restore 067
         #endregion
@@ -208,7 +208,7 @@ namespace WelmeTec.Models
             ProjectSettings.SetProjectSetting(new ProjectSetting(loginParams, _Project.Id, _Project.ProjectName, _View.Id, _View.Name));
         }
 
-        public void LoadView(HoopsViewControl hoopsViewControl1)
+        public void LoadView(HoopsViewControl hoopsViewControl)
         {
             // The property dictionary has to be built before CleanseGridData below, because value
             // cleansing looks up each column's type here. Keys ignore case.
@@ -246,8 +246,7 @@ namespace WelmeTec.Models
 				ExpandLevel = _View.Grouping == null ? 1 : _View.Grouping.Properties.Count + 2
 			};
 
-			Task<GridDataSlim> retVal = Task.Run(() => GetClient().Result.Data.GetGridDataAsync(_View.ProjectId, gridDataRequest));
-            var v = retVal.Result;
+			var v = Task.Run(() => GetClient().Result.Data.GetGridDataAsync(_View.ProjectId, gridDataRequest)).Result;
             CleanseGridData(v);
             _WelmeTecColumnHandler(this, new WelmeTecModelColumnEventArgs(_View.AdditionalColumns, PropIdToPropDict));
             List<TreeData> tableGridData = new List<TreeData>();
@@ -264,7 +263,7 @@ namespace WelmeTec.Models
                 GetTreeGrid(tableGridData, currentNodes, modelIds, r);
             }
             _WelmeTecGridHandler(this, new WelmeTecModelGridEventArgs(tableGridData, PropIdToPropDict));
-            hoopsViewControl1.LoadView(GetClient().Result, _View, modelIds);
+            hoopsViewControl.LoadView(GetClient().Result, _View, modelIds);
         }
         
         /// <summary>
@@ -383,9 +382,9 @@ namespace WelmeTec.Models
             return _SourceIDToTreeDataDict[id];
         }
 
-        public TreeData GetTreeData(string hoosViewId)
+        public TreeData GetTreeData(string hoopsViewerId)
         {
-            return _HoopsIDToTreeDataDict[hoosViewId];
+            return _HoopsIDToTreeDataDict[hoopsViewerId];
         }
 
         public void ShowProperties(HashSet<AssembleId> selectedIDs)
@@ -409,8 +408,7 @@ namespace WelmeTec.Models
                 SelectedRowLevels = tglevels
             };
 
-            Task<Details> retVal = Task.Run(() => GetClient().Result.Data.GetGridRowProperties(_View.ProjectId, detailsRequest));
-            var details = retVal.Result;
+            var details = Task.Run(() => GetClient().Result.Data.GetGridRowProperties(_View.ProjectId, detailsRequest)).Result;
             string ett = GeteTakeoffType(details, out bool multipleValues);
             List<string> mappedProps = null;
             // When the selection spans several takeoff types there is no single mapping to show,
@@ -678,8 +676,7 @@ namespace WelmeTec.Models
                 },
                 GroupingId = _View.Grouping?.Id
             };
-            Task<GridDataSlim> retVal = Task.Run(() => GetClient().Result.Data.GetGridDataAsync(_View.ProjectId, gridDataRequest));
-            var v = retVal.Result;
+            var v = Task.Run(() => GetClient().Result.Data.GetGridDataAsync(_View.ProjectId, gridDataRequest)).Result;
             CleanseGridData(v);
             // Only instance rows whose full id (source and version) was requested are kept.
             v.Rows.RemoveAll(r => r[_RowType] != _Instance);
@@ -893,7 +890,7 @@ namespace WelmeTec.Models
                     return;
                 }
                 string authServer = Task.Run(() => AssembleCredentials.GetAuthority(Site)).Result;
-                var retVal = Task.Run(() => AssembleCredentials.LogoutAsync(authServer, "eTakeoff", Site, Username)).Result;
+                _ = Task.Run(() => AssembleCredentials.LogoutAsync(authServer, "eTakeoff", Site, Username)).Result;
                 Username = string.Empty;
                 _Client?.Dispose();
                 _Client = null;

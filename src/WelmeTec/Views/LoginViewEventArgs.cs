@@ -8,9 +8,9 @@ namespace WelmeTec.Views
         public string URI { get; }
         public string Password { get; }
 
-        public LoginViewEventArgs(string uRI, string userName)
+        public LoginViewEventArgs(string uri, string userName)
         {
-            URI = uRI;
+            URI = uri;
             UserName = userName;
         }
 

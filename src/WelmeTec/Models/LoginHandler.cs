@@ -10,5 +10,5 @@ namespace WelmeTec.Models
     /// <summary>
     /// Type of the login model's status event.
     /// </summary>
-    public delegate void LoginHandler(ILoginModel ipcm, LoginEventArgs e);
+    public delegate void LoginHandler(ILoginModel loginModel, LoginEventArgs e);
 }
