@@ -18,7 +18,7 @@ using Xunit;
 namespace WelmeTec.Tests
 {
     /// <summary>
-    /// Jobs 2 to 12 of the program on the test site, from the main window as Program joins it.
+    /// The program's menus, tree and property pane on the test site, from the main window as Program joins it.
     /// </summary>
     public class ProgramJobTests
     {

@@ -13,7 +13,7 @@ namespace WelmeTec.Tests
     public class StartTests
     {
         /// <summary>
-        /// Starts the built program as the README does and pings its IPC object (jobs 1 and 21).
+        /// Starts the built program as the README does and pings its IPC object.
         /// </summary>
         [Fact]
         public void StartedProgramAnswersPingOverIpc()

@@ -11,7 +11,7 @@ using Xunit;
 namespace WelmeTec.Tests
 {
     /// <summary>
-    /// The 3D viewer in the program (jobs 11, 13, 14): LoadView meets the renderer's licence refusal;
+    /// The 3D viewer in the program (tree to viewer, viewer to tree, operators): LoadView meets the renderer's licence refusal;
     /// the rest runs behind that check, on the program's viewer filled as LoadView fills it after a
     /// valid licence.
     /// </summary>
